@@ -1,0 +1,17 @@
+namespace Guodao.IO
+{
+    public static class File
+    {
+        /// <summary>
+        /// Creates the folder that the given file path lies in when that folder is missing.
+        /// </summary>
+        public static void CreateFileDirectory(string filePath)
+        {
+            string folder = System.IO.Path.GetDirectoryName(filePath);
+            if (!string.IsNullOrEmpty(folder) && !System.IO.Directory.Exists(folder))
+            {
+                System.IO.Directory.CreateDirectory(folder);
+            }
+        }
+    }
+}
