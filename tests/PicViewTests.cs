@@ -49,7 +49,9 @@ public class PicViewTests
         return file;
     }
 
-    static byte[] Stored(string key) => File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "oss", "your-bucket", key));
+    static string StorePath(string key) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "oss", "your-bucket", key);
+
+    static byte[] Stored(string key) => File.ReadAllBytes(StorePath(key));
 
     static Size StoredSize(string key)
     {
@@ -153,7 +155,7 @@ public class PicViewTests
         string key = "unkown/" + DateTime.Now.ToString("yyyyMMdd") + "/" + view.fileName;
         Assert.Equal("/" + key, view.relUrl);
         Assert.Equal(new byte[] { 1, 2, 3 }, Stored(key));
-        Assert.Equal(new[] { "k:v" }, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "oss", "your-bucket", key + ".meta")));
+        Assert.Equal(new[] { "k:v" }, File.ReadAllLines(StorePath(key) + ".meta"));
 
         string first = view.fileName;
         File.WriteAllBytes(file, new byte[] { 4, 5 });
