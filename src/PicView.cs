@@ -65,7 +65,7 @@ namespace CloudPhotoClient
                 fileName = Guid.NewGuid().ToString();
             }
             objKey = yunPath + fileName;
-            using (FileStream fs = File.Open(localPath, FileMode.Open))
+            using (FileStream fs = File.OpenRead(localPath))
             {
                 PutObjectResult result = ossClient.PutObject(bucket, objKey, fs, meta);
                 // A missing ETag counts as failure; state is left untouched and no event is
@@ -104,9 +104,8 @@ namespace CloudPhotoClient
                 step = 1;
                 var bgColor = Color.FromArgb(255, 50, 50, 50);//默认背景色
                 step = 2;
-                // Reads pixel (1,1), so a 1-pixel-wide or 1-pixel-high bitmap throws here and the
-                // step 2 error is shown.
-                Color color1 = bitmap.GetPixel(1, 1);//以图片左上角做为背景色
+                // Reads pixel (1,1); a bitmap only one pixel wide or high is read at column or row 0.
+                Color color1 = bitmap.GetPixel(Math.Min(1, bitmap.Width - 1), Math.Min(1, bitmap.Height - 1));//以图片左上角做为背景色
                 step = 3;
 
                 // filename is still empty at this point, so this check and delete never act on a
@@ -157,10 +156,16 @@ namespace CloudPhotoClient
                 string path = loadImage(bmp);//把图片保存到本地临时文件夹一个
                 if (path != "")
                 {
-                    uploadAliyun(path, "", "");
-                    // Set even when uploadAliyun returns false, so after this call the flag does
-                    // not show whether the upload worked.
-                    uploadSuccess = true;
+                    try
+                    {
+                        uploadSuccess = uploadAliyun(path, "", "");
+                    }
+                    catch (Exception ex)
+                    {
+                        // A failed upload is shown, not thrown out of the paste or drop handler.
+                        uploadSuccess = false;
+                        MessageBox.Show(ex.Message);
+                    }
 
                 }
             }
@@ -181,6 +186,7 @@ namespace CloudPhotoClient
                             // resizePic disposes the bitmap it receives and returns a new one, so
                             // only the returned image may be used after this.
                             bitmap=resizePic(bitmap);
+                            this.picBox.Image?.Dispose();
                             this.picBox.Image = bitmap;
                             uploadPic(bitmap);
                         }
@@ -194,11 +200,16 @@ namespace CloudPhotoClient
                 // Dropped text may be a local path or a web address; a path takes priority.
                 if (File.Exists(text))
                 {
-                    Bitmap bitmap = new Bitmap(text, false);
-                    bitmap =resizePic(bitmap);
+                    try
+                    {
+                        Bitmap bitmap = new Bitmap(text, false);
+                        bitmap =resizePic(bitmap);
 
-                    this.picBox.Image = bitmap;
-                    uploadPic(bitmap);
+                        this.picBox.Image?.Dispose();
+                        this.picBox.Image = bitmap;
+                        uploadPic(bitmap);
+                    }
+                    catch { }
                 }else
                 {
                     if(text.ToLower().StartsWith("http://") || text.ToLower().StartsWith("https://"))//是网址
@@ -220,12 +231,14 @@ namespace CloudPhotoClient
         {
             try
             {
-                WebClient wc = new WebClient();
-                byte[] data = wc.DownloadData(url);
-                // The MemoryStream stays open because GDI+ needs the source stream for as long as
-                // the Bitmap lives.
-                Bitmap bitmap = new Bitmap(new MemoryStream(data));
-                return bitmap;
+                using (WebClient wc = new WebClient())
+                {
+                    byte[] data = wc.DownloadData(url);
+                    // The MemoryStream stays open because GDI+ needs the source stream for as long as
+                    // the Bitmap lives.
+                    Bitmap bitmap = new Bitmap(new MemoryStream(data));
+                    return bitmap;
+                }
             }
             catch(Exception)
             {
@@ -285,6 +298,7 @@ namespace CloudPhotoClient
             // A null bitmap from the clipboard makes resizePic return null, which clears picBox
             // before the early return.
             bitmap = resizePic(bitmap);
+            this.picBox.Image?.Dispose();
             this.picBox.Image = bitmap;
             if (bitmap == null) return;
             uploadPic(bitmap);
@@ -305,8 +319,9 @@ namespace CloudPhotoClient
                 {
                     string[] files = (string[])clipboardFormat.GetData(DataFormats.FileDrop);
 
-                    // Only the first copied file is used.
-                    clipboardImage = Image.FromFile(files[0]);
+                    // Only the first copied file is used; it is copied and closed, so the file is not
+                    // kept locked.
+                    using (Image fileImage = Image.FromFile(files[0])) return new Bitmap(fileImage);
                 }
 
                 if (clipboardImage != null)

@@ -159,7 +159,8 @@ public class PicViewTests
 
         string first = view.fileName;
         File.WriteAllBytes(file, new byte[] { 4, 5 });
-        Assert.True(view.uploadAliyun(file, "k", "v"));
+        using (File.Open(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+            Assert.True(view.uploadAliyun(file, "k", "v"));
         Assert.Equal(first, view.fileName);
         Assert.Equal(new byte[] { 4, 5 }, Stored(key));
         Assert.Equal(2, raised);
@@ -186,6 +187,7 @@ public class PicViewTests
         string notPicture = Path.GetTempFileName();
         File.WriteAllText(notPicture, "no picture");
         view.Drop(new DataObject(DataFormats.FileDrop, new[] { notPicture }));
+        view.Drop(new DataObject(DataFormats.Text, notPicture));
         view.Drop(new DataObject(DataFormats.Text, "neither a file nor a web address"));
         Assert.Equal(0, raised);
         Assert.Null(view.Shown);
