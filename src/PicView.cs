@@ -236,8 +236,7 @@ namespace CloudPhotoClient
                     byte[] data = wc.DownloadData(url);
                     // The MemoryStream stays open because GDI+ needs the source stream for as long as
                     // the Bitmap lives.
-                    Bitmap bitmap = new Bitmap(new MemoryStream(data));
-                    return bitmap;
+                    return new Bitmap(new MemoryStream(data));
                 }
             }
             catch(Exception)
@@ -326,8 +325,7 @@ namespace CloudPhotoClient
 
                 if (clipboardImage != null)
                 {
-                    Bitmap bitmap = new Bitmap(clipboardImage);
-                    return bitmap;
+                    return new Bitmap(clipboardImage);
                 }
             }
             catch (Exception ex)
