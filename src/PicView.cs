@@ -105,7 +105,7 @@ namespace CloudPhotoClient
                 var bgColor = Color.FromArgb(255, 50, 50, 50);//默认背景色
                 step = 2;
                 // Reads pixel (1,1); a bitmap only one pixel wide or high is read at column or row 0.
-                Color color1 = bitmap.GetPixel(Math.Min(1, bitmap.Width - 1), Math.Min(1, bitmap.Height - 1));//以图片左上角做为背景色
+                Color cornerColor = bitmap.GetPixel(Math.Min(1, bitmap.Width - 1), Math.Min(1, bitmap.Height - 1));//以图片左上角做为背景色
                 step = 3;
 
                 // filename is still empty at this point, so this check and delete never act on a
@@ -117,7 +117,7 @@ namespace CloudPhotoClient
                 }
                 // An opaque corner pixel (alpha 255) saves as JPEG; any other alpha saves as PNG
                 // so transparency is kept.
-                if (color1.A == bgColor.A)
+                if (cornerColor.A == bgColor.A)
                 {
                     step = 5;
                     // Every save reuses the same temp name, so each new picture overwrites the
